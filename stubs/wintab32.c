@@ -1,0 +1,121 @@
+/* Plain stand-in for the Wintab tablet driver (wintab32) and its pen, which these machines lack.
+ * The tablet is attached when the environment variable WINTAB32_PACKETS names a readable text
+ * file; its lines are the pen's packets, "serial buttons x y z pressure", queued in that order
+ * when a context opens. Built as the shared library wintab32.Dll by wintab32.targets. */
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+#define WTI_DEFCONTEXT 3
+
+typedef struct {
+	char lcName[40];
+	uint32_t lcOptions, lcStatus, lcLocks, lcMsgBase, lcDevice, lcPktRate;
+	uint64_t lcPktData, lcPktMode, lcMoveMask, lcBtnDnMask, lcBtnUpMask;
+	int64_t lcInOrgX, lcInOrgY, lcInOrgZ, lcInExtX, lcInExtY, lcInExtZ;
+	int64_t lcOutOrgX, lcOutOrgY, lcOutOrgZ, lcOutExtX, lcOutExtY, lcOutExtZ;
+	uint64_t lcSensX, lcSensY, lcSensZ;
+	int32_t lcSysMode;
+	int32_t lcSysOrgX, lcSysOrgY, lcSysExtX, lcSysExtY;
+	uint64_t lcSysSensX, lcSysSensY;
+} LOGCONTEXT;
+
+typedef struct {
+	uint64_t pkButtons;
+	int64_t pkX, pkY, pkZ;
+	int32_t pkNormalPressure;
+} PACKET;
+
+typedef struct context {
+	uintptr_t handle;
+	PACKET *packets;
+	uint32_t *serials;
+	size_t count, next;
+	struct context *link;
+} context;
+
+static context *open_contexts;
+static uintptr_t last_handle;
+
+static FILE *open_packets(void)
+{
+	const char *path = getenv("WINTAB32_PACKETS");
+	return path ? fopen(path, "r") : NULL;
+}
+
+static void default_context(LOGCONTEXT *lc)
+{
+	memset(lc, 0, sizeof *lc);
+	strcpy(lc->lcName, "Stand-in tablet");
+	lc->lcInExtX = lc->lcOutExtX = 34080;
+	lc->lcInExtY = lc->lcOutExtY = 27660;
+	lc->lcSensX = lc->lcSensY = lc->lcSensZ = 65536;
+}
+
+static context **find(void *handle)
+{
+	context **at = &open_contexts;
+	while (*at && (*at)->handle != (uintptr_t)handle)
+		at = &(*at)->link;
+	return at;
+}
+
+unsigned int WTInfo(unsigned int category, unsigned int index, LOGCONTEXT *lc)
+{
+	FILE *f;
+	if (category != WTI_DEFCONTEXT || !(f = open_packets()))
+		return 0;
+	fclose(f);
+	default_context(lc);
+	return sizeof *lc;
+}
+
+void *WTOpen(void *hWnd, LOGCONTEXT *lc, int enable)
+{
+	FILE *f = open_packets();
+	context *c;
+	PACKET p;
+	unsigned int serial;
+	if (!f)
+		return NULL;
+	c = calloc(1, sizeof *c);
+	while (fscanf(f, "%u %llu %lld %lld %lld %d", &serial, (unsigned long long *)&p.pkButtons,
+			(long long *)&p.pkX, (long long *)&p.pkY, (long long *)&p.pkZ, &p.pkNormalPressure) == 6) {
+		c->packets = realloc(c->packets, (c->count + 1) * sizeof p);
+		c->serials = realloc(c->serials, (c->count + 1) * sizeof serial);
+		c->packets[c->count] = p;
+		c->serials[c->count++] = serial;
+	}
+	fclose(f);
+	default_context(lc);
+	c->handle = ++last_handle;
+	c->link = open_contexts;
+	open_contexts = c;
+	return (void *)c->handle;
+}
+
+int WTPacket(void *hCtx, unsigned int serial, PACKET *pkt)
+{
+	context *c = *find(hCtx);
+	size_t i;
+	for (i = c ? c->next : 0; c && i < c->count; i++)
+		if (c->serials[i] == serial) {
+			*pkt = c->packets[i];
+			c->next = i + 1;
+			return 1;
+		}
+	return 0;
+}
+
+int WTClose(void *hCtx)
+{
+	context **at = find(hCtx), *c = *at;
+	if (!c)
+		return 0;
+	*at = c->link;
+	free(c->packets);
+	free(c->serials);
+	free(c);
+	return 1;
+}
