@@ -18,7 +18,7 @@ namespace WintabInterface.Tests
 			string path = null;
 			if (packets != null)
 			{
-				path = Path.GetTempFileName();
+				path = Path.Combine(Path.GetTempPath(), "wintab32-packets.txt");
 				File.WriteAllText(path, packets);
 			}
 			Environment.SetEnvironmentVariable("WINTAB32_PACKETS", path);
@@ -66,6 +66,18 @@ namespace WintabInterface.Tests
 				Assert.NotEqual(IntPtr.Zero, Context(tablet));
 				tablet.Dispose();
 				Assert.Equal(0u, tablet.GetWintabEvent(1));
+			}
+		}
+
+		[Fact]
+		public void ClickOnTheIconWithAnOpenContextThrowsNothing()
+		{
+			WintabInterface1 tablet = new WintabInterface1();
+			using (ShowHost(tablet, "1 0 100 200 0 312\n"))
+			{
+				Assert.NotEqual(IntPtr.Zero, Context(tablet));
+				Control icon = tablet.Controls["pictureBox1"];
+				typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { EventArgs.Empty });
 			}
 		}
 	}
