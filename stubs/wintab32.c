@@ -27,10 +27,14 @@ typedef struct {
 	int32_t pkNormalPressure;
 } PACKET;
 
+typedef struct {
+	unsigned int serial;
+	PACKET packet;
+} queued;
+
 typedef struct context {
 	uintptr_t handle;
-	PACKET *packets;
-	uint32_t *serials;
+	queued *queue;
 	size_t count, next;
 	struct context *link;
 } context;
@@ -75,17 +79,15 @@ void *WTOpen(void *hWnd, LOGCONTEXT *lc, int enable)
 {
 	FILE *f = open_packets();
 	context *c;
-	PACKET p;
-	unsigned int serial;
+	queued q;
+	PACKET *p = &q.packet;
 	if (!f)
 		return NULL;
 	c = calloc(1, sizeof *c);
-	while (fscanf(f, "%u %llu %lld %lld %lld %d", &serial, (unsigned long long *)&p.pkButtons,
-			(long long *)&p.pkX, (long long *)&p.pkY, (long long *)&p.pkZ, &p.pkNormalPressure) == 6) {
-		c->packets = realloc(c->packets, (c->count + 1) * sizeof p);
-		c->serials = realloc(c->serials, (c->count + 1) * sizeof serial);
-		c->packets[c->count] = p;
-		c->serials[c->count++] = serial;
+	while (fscanf(f, "%u %llu %lld %lld %lld %d", &q.serial, (unsigned long long *)&p->pkButtons,
+			(long long *)&p->pkX, (long long *)&p->pkY, (long long *)&p->pkZ, &p->pkNormalPressure) == 6) {
+		c->queue = realloc(c->queue, (c->count + 1) * sizeof q);
+		c->queue[c->count++] = q;
 	}
 	fclose(f);
 	default_context(lc);
@@ -100,8 +102,8 @@ int WTPacket(void *hCtx, unsigned int serial, PACKET *pkt)
 	context *c = *find(hCtx);
 	size_t i;
 	for (i = c ? c->next : 0; c && i < c->count; i++)
-		if (c->serials[i] == serial) {
-			*pkt = c->packets[i];
+		if (c->queue[i].serial == serial) {
+			*pkt = c->queue[i].packet;
 			c->next = i + 1;
 			return 1;
 		}
@@ -114,8 +116,7 @@ int WTClose(void *hCtx)
 	if (!c)
 		return 0;
 	*at = c->link;
-	free(c->packets);
-	free(c->serials);
+	free(c->queue);
 	free(c);
 	return 1;
 }
