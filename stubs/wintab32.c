@@ -101,7 +101,9 @@ int WTPacket(void *hCtx, unsigned int serial, PACKET *pkt)
 {
 	context *c = *find(hCtx);
 	size_t i;
-	for (i = c ? c->next : 0; c && i < c->count; i++)
+	if (!c)
+		return 0;
+	for (i = c->next; i < c->count; i++)
 		if (c->queue[i].serial == serial) {
 			*pkt = c->queue[i].packet;
 			c->next = i + 1;
