@@ -38,7 +38,7 @@ namespace WintabInterface.Tests
 		public void ShownControlReadsEachQueuedPacketsPressure()
 		{
 			WintabInterface1 tablet = new WintabInterface1();
-			using (ShowHost(tablet, "1 0 100 200 0 312\n2 1 110 210 0 640\n3 0 120 220 0 1023\n"))
+			using (ShowHost(tablet, "1 0 100 200 50 312\n2 1 110 210 60 640\n3 0 120 220 70 1023\n"))
 			{
 				Assert.Equal(312u, tablet.GetWintabEvent(1));
 				Assert.Equal(0u, tablet.GetWintabEvent(7));
